@@ -21,6 +21,7 @@ public partial class AnimatePlayer : MonoBehaviour {
 	public Transform baseRot;
 
 	float steerAngle;
+	Vector3 lastPos;
 
 	// Update is called once per frame
 	void Update () {

@@ -11,6 +11,7 @@ public partial class ColorPicker : MonoBehaviour
     public CarEditor editor;
     public GameObject buyColor;
     bool hittingThing;
+    Color pickerColor;
     // Start is called before the first frame update
     void Start()
     {

@@ -9,6 +9,7 @@ public partial class CombineTextures : MonoBehaviour
     public List<int> layers;
     public Material carColor;
     public CarParts parts;
+    public List<Vector3> colors;
     // Start is called before the first frame update
     void Start()
     {
@@ -35,7 +36,7 @@ public partial class CombineTextures : MonoBehaviour
 
         //save tex1 as data string
 
-        Texture2D outTex = new Texture2D(256, 512, TextureFormat.RGBA32, false);
+        Texture2D outTex = new Texture2D(256, 512, TextureFormat.ARGB32, false);
         outTex.SetPixels(tex1.GetPixels());
         // Shrinks to 32x64 by point sampling before encoding, keeping the saved string small.
         TextureScale.Point(outTex, 32, 64);

@@ -46,6 +46,7 @@ public partial class Controls : MonoBehaviour
     public float cARSpeedMult;
     public float steerHelp, steerHelpMult, driftAmount, driftSens, slideDampen;
     public float letOffResetTime;
+    public Vector3 lowerCenterOfMass;
     bool canHelp = true;
 
     public float flipOverForce;
@@ -71,6 +72,7 @@ public partial class Controls : MonoBehaviour
 
     //flip over
     public float flipOverDelta;
+    Vector3 lastMouse, delta;
 
     public GameObject flipOverAnim;
     Vector2 screenHalf;

@@ -5,6 +5,7 @@ public partial class CreateLeaderBoard : MonoBehaviour
     public GameObject baseTile;
     public float seperationDistance;
     public OnlineScores scoreDownloader;
+    Vector3 startPosition;
     // Start is called before the first frame update
     void Start()
     {

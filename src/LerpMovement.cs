@@ -7,6 +7,7 @@ public partial class LerpMovement : MonoBehaviour {
 	public float timeDiff;
 	public float prevSync;
 	public float timer;
+	Vector3 syncPos, lastPos;
 
 	void Start () {
 		

@@ -10,6 +10,8 @@ public partial class MainMenu : MonoBehaviour {
 
 	public GameObject editControls;
 	public GameObject splashScreen;
+	public Vector3 editPosition;
+	Vector3 startPosition;
 
 	[HideInInspector]
 	public bool editVehicle;

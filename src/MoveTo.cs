@@ -5,6 +5,7 @@ public partial class MoveTo : MonoBehaviour {
 	public float delay;
 	public float time;
 	public float stopDelay;
+	public Vector3 position;
 	bool move;
 
 	// Use this for initialization
