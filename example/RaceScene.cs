@@ -15,7 +15,7 @@ public class RaceScene
     public Restart restart;
     public PauseMenu pause;
 
-    static T Add<T>(string name, Transform parent = null) where T : Component, new()
+    public static T Add<T>(string name, Transform parent = null) where T : Component, new()
     {
         GameObject go = new GameObject(name);
         go.transform.parent = parent;
