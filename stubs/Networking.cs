@@ -2,13 +2,15 @@
 // connects to it only when its address names this machine, and Command and ClientRpc calls run their body at once.
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 
 namespace UnityEngine
 {
     public struct NetworkPlayer
     {
-        public string ipAddress => Dns.GetHostAddresses(Dns.GetHostName()).FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork)?.ToString() ?? IPAddress.Loopback.ToString();
+        public string ipAddress => NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(u => u.Address)
+            .FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a))?.ToString() ?? IPAddress.Loopback.ToString();
     }
 
     public static class Network

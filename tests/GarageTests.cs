@@ -201,7 +201,7 @@ public class GarageTests : EngineTest
             using (TcpClient client = listener.AcceptTcpClient())
             using (NetworkStream stream = client.GetStream())
             {
-                stream.Read(new byte[4096], 0, 4096);
+                stream.ReadAtLeast(new byte[4096], 1);
                 byte[] reply = Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
                 stream.Write(reply, 0, reply.Length);
             }
