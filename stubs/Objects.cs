@@ -210,10 +210,10 @@ namespace UnityEngine
             if (Time.timeScale > 0)
                 foreach (MonoBehaviour b in live) Call(b, "FixedUpdate");
             foreach (MonoBehaviour b in live) Call(b, "Update");
-            for (var due = invokes.Where(i => i.due <= time).OrderBy(i => i.due).ToList(); due.Count > 0; due = invokes.Where(i => i.due <= time).OrderBy(i => i.due).ToList())
+            while (invokes.Count > 0 && invokes.MinBy(i => i.due) is var next && next.due <= time)
             {
-                invokes.Remove(due[0]);
-                if (due[0].target) Call(due[0].target, due[0].method);
+                invokes.Remove(next);
+                if (next.target) Call(next.target, next.method);
             }
             foreach (Object o in destroying.ToList()) Remove(o);
             destroying.Clear();
