@@ -34,7 +34,7 @@ public partial class AnimatePlayer : MonoBehaviour {
 
 		steerAngle = Mathf.Lerp (steerAngle, rotDiff * steerAmount, Time.deltaTime * 2f);
 		// Hub angle is limited to ±55 degrees.
-		steerAngle = Mathf.Clamp (rotDiff * steerAmount, -55f, 55f);
+		steerAngle = Mathf.Clamp (steerAngle, -55f, 55f);
 		carTypes [parts.currentChassis].rHub.localEulerAngles = Vector3.forward * steerAngle;
 		carTypes [parts.currentChassis].lHub.localEulerAngles = Vector3.forward * steerAngle;
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public partial class Controls : MonoBehaviour
@@ -117,7 +118,7 @@ public partial class Controls : MonoBehaviour
         {
             string[] floats = str.Split(',');
             // Expects "r,g,b" with at least three numbers; an empty string gives white.
-            c = new Color(float.Parse(floats[0]), float.Parse(floats[1]), float.Parse(floats[2]), 1);
+            c = new Color(float.Parse(floats[0], CultureInfo.InvariantCulture), float.Parse(floats[1], CultureInfo.InvariantCulture), float.Parse(floats[2], CultureInfo.InvariantCulture), 1);
         }
         return c;
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public partial class CreateLeaderBoard : MonoBehaviour
@@ -30,7 +31,7 @@ public partial class CreateLeaderBoard : MonoBehaviour
                 temp.Name.text = scoreDownloader.UserNames[i];
                 // The score is read as seconds, e.g. 125.4567 shows as 2:5:456, with seconds not
                 // zero-padded.
-                temp.Title.text = ConvertTime(float.Parse(scoreDownloader.Scores[i]));
+                temp.Title.text = ConvertTime(float.Parse(scoreDownloader.Scores[i], CultureInfo.InvariantCulture));
                 temp.levelNumber = i;
                 temp.downloadButton.SetActive(true);
                 spawned.transform.localScale = Vector3.one;
@@ -43,11 +44,11 @@ public partial class CreateLeaderBoard : MonoBehaviour
         string minutes = Mathf.FloorToInt(input / 60F).ToString();
         string seconds = Mathf.FloorToInt(input % 60F).ToString();
         string milli = "0";
-        if(input.ToString().Contains("."))
+        if(input.ToString(CultureInfo.InvariantCulture).Contains("."))
         {
             // The fraction is the digits after '.' in the number's text, cut to three, not
             // rounded.
-            milli = input.ToString().Split('.')[1];
+            milli = input.ToString(CultureInfo.InvariantCulture).Split('.')[1];
         }
         if(milli.Length > 3)
         {

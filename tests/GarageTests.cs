@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -251,6 +252,21 @@ public class GarageTests : EngineTest
         Assert.Equal(2, tiles[1].levelNumber);
         Assert.True(tiles[1].downloadButton.activeSelf);
         Assert.False(board.baseTile.activeSelf);
+
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator = ".";
+        try
+        {
+            board.CreateBoard();
+            Engine.Step();
+            Assert.Equal(new[] { "2:5:456", "1:1:5" }, Tiles(board).Select(t => t.Title.text));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

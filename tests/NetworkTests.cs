@@ -246,7 +246,7 @@ public class NetworkTests : EngineTest
         anim.parts = net;
         anim.baseRot = car.transform;
         anim.spinSpeed = 10;
-        anim.steerAmount = 2;
+        anim.steerAmount = 50;
         anim.carTypes = new AnimatePlayer.animParts[2];
         anim.carTypes[1].rHub = new GameObject("RHub").transform;
         anim.carTypes[1].lHub = new GameObject("LHub").transform;
