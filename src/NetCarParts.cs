@@ -59,8 +59,7 @@ public class NetCarParts : NetworkBehaviour {
 			Invoke ("GetPlayerPosition", 0.1f);
 		} else {
 			joinPos = info.users.IndexOf (PlayerPrefs.GetString ("UserName")) + 1;
-			// joinPos is an int, so this is already whole division.
-			int wholeNum = Mathf.FloorToInt (joinPos / 2);
+			int wholeNum = joinPos / 2;
 			print (wholeNum);
 			// Odd positions go to the negative side, alternating across the grid. Example: index 0
 			// gives offset 0, index 1 gives +1.3, index 2 gives -1.3, index 3 gives +2.6.
@@ -82,8 +81,7 @@ public class NetCarParts : NetworkBehaviour {
 
 	byte[] StringToByte(string raw){
 		// Throws FormatException if the stored string is not valid Base64.
-		byte[] b = System.Convert.FromBase64String (raw);
-		return b;
+		return System.Convert.FromBase64String (raw);
 	}
 
 	/// <summary>
@@ -91,19 +89,19 @@ public class NetCarParts : NetworkBehaviour {
 	/// and the host sends the RPC directly.
 	/// </summary>
 	void UpdateStuff(){
-		int c = PlayerPrefs.GetInt ("currentCar");
+		int car = PlayerPrefs.GetInt ("currentCar");
 
-		currentChassis = PlayerPrefs.GetInt (c + "chassisType");
-		int bo = PlayerPrefs.GetInt (c + "bodyType");
-		int s = PlayerPrefs.GetInt (c + "spoilerType");
-		int r = PlayerPrefs.GetInt (c + "rimType");
-		int m = PlayerPrefs.GetInt (c + "micro");
-		byte[] b = StringToByte (PlayerPrefs.GetString ("MPTexture"));
+		currentChassis = PlayerPrefs.GetInt (car + "chassisType");
+		int body = PlayerPrefs.GetInt (car + "bodyType");
+		int spoiler = PlayerPrefs.GetInt (car + "spoilerType");
+		int rim = PlayerPrefs.GetInt (car + "rimType");
+		int micro = PlayerPrefs.GetInt (car + "micro");
+		byte[] tex = StringToByte (PlayerPrefs.GetString ("MPTexture"));
 
 		if (!isServer) {
-			CmdUpdateParts (c, currentChassis, bo, s, r, bodyMat.color, rimMat.color, spoilerMat.color, m, b);
+			CmdUpdateParts (car, currentChassis, body, spoiler, rim, bodyMat.color, rimMat.color, spoilerMat.color, micro, tex);
 		} else {
-			RpcUpdateParts (c, currentChassis, bo, s, r, bodyMat.color, rimMat.color, spoilerMat.color, m, b);
+			RpcUpdateParts (car, currentChassis, body, spoiler, rim, bodyMat.color, rimMat.color, spoilerMat.color, micro, tex);
 		}
 	}
 
