@@ -197,7 +197,7 @@ public partial class Controls : MonoBehaviour
         {
             jumping = true;
         }
-        bool originalBool = upsideDown;
+        bool wasUpsideDown = upsideDown;
         //angle check
         if (Physics.Raycast(transform.position, -forwardDirection, 1, layerMask))
         {
@@ -211,7 +211,7 @@ public partial class Controls : MonoBehaviour
             upsideDown = false;
         }
         // Swaps the physics material only on the frame the upside-down state changes.
-        if (originalBool != upsideDown)
+        if (wasUpsideDown != upsideDown)
         {
             ChangeMat();
         }
@@ -313,8 +313,8 @@ public partial class Controls : MonoBehaviour
             driftController.AddForce(Vector3.up * flipOverUp);
         }
         // The local z rotation rate feeds the counter-rotation and straightening tests below.
-        Vector3 localVelocity = transform.InverseTransformDirection(driftController.angularVelocity);
-        float velocity = localVelocity.z;
+        Vector3 localAngularVelocity = transform.InverseTransformDirection(driftController.angularVelocity);
+        float rotationRate = localAngularVelocity.z;
 
 
         float standardizedRotation = (normalRotation.eulerAngles.y - 90) % 360;
@@ -341,11 +341,11 @@ public partial class Controls : MonoBehaviour
             // speed and rotation rate.
             if (Mathf.Abs(axis2) < 0.2f)
             {
-                driftController.AddRelativeTorque(Vector3.forward * speedForceController * velocity * counterActRotate);
+                driftController.AddRelativeTorque(Vector3.forward * speedForceController * rotationRate * counterActRotate);
             }
             else
             {
-                driftController.AddRelativeTorque(Vector3.forward * speedForceController * velocity * cARSteering);
+                driftController.AddRelativeTorque(Vector3.forward * speedForceController * rotationRate * cARSteering);
             }
 
             if (!jumping)
@@ -360,17 +360,16 @@ public partial class Controls : MonoBehaviour
                     float speedFactor = driftController.velocity.magnitude * steerHelpMult;
                     driftController.AddRelativeTorque(Vector3.forward * axis2 * steerHelp * speedFactor);
 
-                    Vector3 downVelocity = mainRigidbody.transform.InverseTransformDirection(mainRigidbody.velocity);
                     // Force along local up in proportion to local y velocity; the sign of
                     // slideDampen sets its direction.
-                    mainRigidbody.AddRelativeForce(Vector3.up * downVelocity.y * slideDampen);
+                    mainRigidbody.AddRelativeForce(Vector3.up * relativeVel.y * slideDampen);
                 }
             }
 
 
             // Straightens only with the stick centred, slow rotation, throttle applied and wheels
             // on the ground.
-            if (Mathf.Abs(axis2) < 0.05f && Mathf.Abs(velocity) < goingStraightSens && Mathf.Abs(axis1) > 0.1f && !jumping)
+            if (Mathf.Abs(axis2) < 0.05f && Mathf.Abs(rotationRate) < goingStraightSens && Mathf.Abs(axis1) > 0.1f && !jumping)
             {
                 // Snaps to the nearest 90 degrees: 100 gives 90 with a difference of 10, 350 gives
                 // 360 with -10.
@@ -411,10 +410,10 @@ public partial class Controls : MonoBehaviour
             }
 
         }
-        Vector3 temp = transform.InverseTransformDirection(mainRigidbody.velocity);
+        Vector3 localVelocity = transform.InverseTransformDirection(mainRigidbody.velocity);
         // Brakes only when grounded, with reverse input and positive local z velocity; the force
         // grows with -axis1.
-        if (!jumping && axis1 < 0 && temp.z > 0)
+        if (!jumping && axis1 < 0 && localVelocity.z > 0)
         {
             mainRigidbody.AddRelativeForce(Vector3.right * brakeForce * -axis1);
         }
