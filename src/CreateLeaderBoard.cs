@@ -27,13 +27,13 @@ public partial class CreateLeaderBoard : MonoBehaviour
             {
                 GameObject spawned = GameObject.Instantiate(baseTile, startPosition - Vector3.up * (seperationDistance * i), Quaternion.identity);
                 spawned.transform.parent = baseTile.transform.parent;
-                LevelTile temp = spawned.GetComponent<LevelTile>();
-                temp.Name.text = scoreDownloader.UserNames[i];
+                LevelTile tile = spawned.GetComponent<LevelTile>();
+                tile.Name.text = scoreDownloader.UserNames[i];
                 // The score is read as seconds, e.g. 125.4567 shows as 2:5:456, with seconds not
                 // zero-padded.
-                temp.Title.text = ConvertTime(float.Parse(scoreDownloader.Scores[i], CultureInfo.InvariantCulture));
-                temp.levelNumber = i;
-                temp.downloadButton.SetActive(true);
+                tile.Title.text = ConvertTime(float.Parse(scoreDownloader.Scores[i], CultureInfo.InvariantCulture));
+                tile.levelNumber = i;
+                tile.downloadButton.SetActive(true);
                 spawned.transform.localScale = Vector3.one;
             }
         }

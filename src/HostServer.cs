@@ -36,19 +36,19 @@ public class HostServer : NetworkManager {
 		isServer = true;
 	}
 
-	int num;
+	int connectionCount;
 	public override void OnServerConnect (NetworkConnection conn)
 	{
 		base.OnServerConnect (conn);
 		netInfo.Invoke ("UpdatePlayers", 0.2f);
 		// The first connection, the host's own client, is skipped; later joiners unpause a paused
 		// game.
-		if (num != 0) {
+		if (connectionCount != 0) {
 			if (Time.timeScale == 0) {
 				pause.OnClick (pause.pauseButton);
 			}
 		}
-		num++;
+		connectionCount++;
 	}
 
 	public override void OnClientConnect (NetworkConnection conn)
