@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class AnimatePlayer : MonoBehaviour {
+public class AnimatePlayer : MonoBehaviour {
 
 	[System.Serializable]
 	public struct animParts {

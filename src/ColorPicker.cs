@@ -1,7 +1,7 @@
 using UnityEngine;
 
 
-public partial class ColorPicker : MonoBehaviour
+public class ColorPicker : MonoBehaviour
 {
     public Transform picker;
     public Camera UICam;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public partial class CombineTextures : MonoBehaviour
+public class CombineTextures : MonoBehaviour
 {
     public Texture2D blank;
     Texture2D combinedTex;

@@ -1,7 +1,7 @@
 using System.Globalization;
 using UnityEngine;
 
-public partial class Controls : MonoBehaviour
+public class Controls : MonoBehaviour
 {
 
     //move

@@ -1,7 +1,7 @@
 using System.Globalization;
 using UnityEngine;
 
-public partial class CreateLeaderBoard : MonoBehaviour
+public class CreateLeaderBoard : MonoBehaviour
 {
     public GameObject baseTile;
     public float seperationDistance;

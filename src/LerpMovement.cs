@@ -1,7 +1,7 @@
 using UnityEngine.Networking;
 using UnityEngine;
 
-public partial class LerpMovement : MonoBehaviour {
+public class LerpMovement : MonoBehaviour {
 
 	public NetworkTransform nwt;
 	public float timeDiff;

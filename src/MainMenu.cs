@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public partial class MainMenu : MonoBehaviour {
+public class MainMenu : MonoBehaviour {
 
 	public Camera UICam;
 	public GameObject playButton;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class MoveTo : MonoBehaviour {
+public class MoveTo : MonoBehaviour {
 
 	public float delay;
 	public float time;
